@@ -7,7 +7,7 @@ namespace VelraTro.OpenYS.Responses
     {
         public string DeviceSerial { get; set; }
         public int ChannelNo { get; set; }
-        public int ChannelName { get; set; }
+        public string ChannelName { get; set; }
         public int Status { get; set; }
         public string PicUrl { get; set; }
         public int IsEncrypt { get; set; }
