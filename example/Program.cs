@@ -1,8 +1,6 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
-using VelraTro.OpenYS;
 using VelraTro.OpenYS.Requests;
 
 namespace VelraTro.OpenYS.Example
