@@ -74,7 +74,7 @@ namespace VelraTro.OpenYS
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug("GetAccessToken Server Response received");
 
-            var payload = JsonDocument.Parse(content);
+            using var payload = JsonDocument.Parse(content);
 
             // 获取服务器返回的json，检查返回的数据，若错误则抛出异常
             EnsureYSSuccessStatusCode(payload);

@@ -176,8 +176,8 @@ namespace VelraTro.OpenYS
 
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"CaptureDevice Server Response: {content}");
-            var payload = JsonDocument.Parse(content);
-            EnsureYSSuccessStatusCode(payload, "设备抓拍图片");
+            using var payload = JsonDocument.Parse(content);
+            await EnsureYSSuccessStatusCodeAsync(payload, "设备抓拍图片");
 
             CaptureDeviceResponse result = DeserializeDataElement<CaptureDeviceResponse>(payload);
             // Serial and channel are taken from the request, not the response, so the result
@@ -210,9 +210,9 @@ namespace VelraTro.OpenYS
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"StartPtzDevice Server Response: {content}");
 
-            var payload = JsonDocument.Parse(content);
+            using var payload = JsonDocument.Parse(content);
             // Nothing is returned; success shows only as the absence of an exception.
-            EnsureYSSuccessStatusCode(payload, "开始云台控制");
+            await EnsureYSSuccessStatusCodeAsync(payload, "开始云台控制");
         }
 
         /// <inheritdoc/>
@@ -233,8 +233,8 @@ namespace VelraTro.OpenYS
 
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"StopPtzDevice Server Response: {content}");
-            var payload = JsonDocument.Parse(content);
-            EnsureYSSuccessStatusCode(payload, "停止云台控制");
+            using var payload = JsonDocument.Parse(content);
+            await EnsureYSSuccessStatusCodeAsync(payload, "停止云台控制");
         }
         #endregion
 
@@ -261,8 +261,8 @@ namespace VelraTro.OpenYS
 
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"VideoByTimeAsync Server Response: {content}");
-            var payload = JsonDocument.Parse(content);
-            EnsureYSSuccessStatusCode(payload, "根据时间获取存储文件信息");
+            using var payload = JsonDocument.Parse(content);
+            await EnsureYSSuccessStatusCodeAsync(payload, "根据时间获取存储文件信息");
 
             var result = DeserializeDataElement<List<VideoByTimeResponse>>(payload);
 
@@ -289,8 +289,8 @@ namespace VelraTro.OpenYS
 
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"CameraListAsync Server Response: {content}");
-            var payload = JsonDocument.Parse(content);
-            EnsureYSSuccessStatusCode(payload, "获取摄像头列表");
+            using var payload = JsonDocument.Parse(content);
+            await EnsureYSSuccessStatusCodeAsync(payload, "获取摄像头列表");
             // Paging numbers come from a top-level "page" object beside "data". A missing field
             // throws.
             var pageElement = payload.RootElement.GetProperty("page");
@@ -322,7 +322,7 @@ namespace VelraTro.OpenYS
 
             var content = await response.Content.ReadAsStringAsync();
             Logger.LogDebug($"CameraDeviceAsync Server Response: {content}");
-            var payload = JsonDocument.Parse(content);
+            using var payload = JsonDocument.Parse(content);
             // Uses the awaited check, so a 10002 refresh does not block the thread.
             await EnsureYSSuccessStatusCodeAsync(payload, "获取指定设备的通道信息");
 
@@ -419,7 +419,7 @@ namespace VelraTro.OpenYS
 
                 var content = await response.Content.ReadAsStringAsync();
                 Logger.LogDebug($"CameraDeviceAsync Server Response: {content}");
-                var payload = JsonDocument.Parse(content);
+                using var payload = JsonDocument.Parse(content);
                 await EnsureYSSuccessStatusCodeAsync(payload, "获取播放地址");
 
                 result = DeserializeDataElement<LiveAddressResponse>(payload);
