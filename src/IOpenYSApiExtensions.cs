@@ -1,4 +1,3 @@
-using VelraTro.OpenYS;
 using VelraTro.OpenYS.Options;
 using VelraTro.OpenYS.Requests;
 using VelraTro.OpenYS.Responses;
