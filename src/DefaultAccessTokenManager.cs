@@ -21,14 +21,14 @@ namespace VelraTro.OpenYS
         public DefaultAccessTokenManager(
             IServiceProvider serviceProvider,
             IOptionsMonitor<YSOptions> options,
-            ILoggerFactory logger,
+            ILoggerFactory loggerFactory,
             ICache cache,
             IHttpClientFactory httpClientFactory)
         {
             ServiceProvider = serviceProvider;
             OptionsMonitor = options;
             Cache = cache;
-            Logger = logger.CreateLogger(GetType().FullName);
+            Logger = loggerFactory.CreateLogger(GetType().FullName);
             // Uses the named "ys_backchannel" client, so relative paths such as
             // "/api/lapp/token/get" depend on that client's base address.
             BackChannel = httpClientFactory.CreateClient("ys_backchannel");
@@ -133,9 +133,9 @@ namespace VelraTro.OpenYS
             await Cache.StoreAsync<byte[]>(AccessTokenCacheKey, bytes, accessToken.ExpireTime.AddMinutes(-1));
         }
 
-        protected void EnsureYSSuccessStatusCode(JsonDocument response)
+        protected void EnsureYSSuccessStatusCode(JsonDocument payload)
         {
-            var root = response.RootElement;
+            var root = payload.RootElement;
             if (root.TryGetProperty("code", out var codeElement))
             {
                 // "code" is expected as a JSON string holding a number. A JSON number here makes

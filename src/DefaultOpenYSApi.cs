@@ -20,14 +20,14 @@ namespace VelraTro.OpenYS
         public DefaultOpenYSApi(
             IServiceProvider serviceProvider,
             IOptionsMonitor<YSOptions> options,
-            ILoggerFactory logger,
+            ILoggerFactory loggerFactory,
             IAccessTokenManager accessTokenManager,
             IHttpClientFactory httpClientFactory)
         {
             ServiceProvider = serviceProvider;
             OptionsMonitor = options;
             AccessTokenManager = accessTokenManager;
-            Logger = logger.CreateLogger(GetType().FullName);
+            Logger = loggerFactory.CreateLogger(GetType().FullName);
             // This is the same named client as the token manager uses, so both share its base
             // address and handlers.
             BackChannel = httpClientFactory.CreateClient("ys_backchannel");
@@ -54,9 +54,9 @@ namespace VelraTro.OpenYS
         /// Blocking form of EnsureYSSuccessStatusCodeAsync. On code 10002 it waits synchronously
         /// for the token refresh before throwing.
         /// </summary>
-        protected void EnsureYSSuccessStatusCode(JsonDocument response, string action)
+        protected void EnsureYSSuccessStatusCode(JsonDocument payload, string action)
         {
-            var root = response.RootElement;
+            var root = payload.RootElement;
             if (root.TryGetProperty("code", out var codeElement))
             {
                 var code = int.Parse(codeElement.GetString());
@@ -91,9 +91,9 @@ namespace VelraTro.OpenYS
         /// Same checks as EnsureYSSuccessStatusCode, but it awaits the refresh instead of blocking
         /// on it.
         /// </summary>
-        protected async Task EnsureYSSuccessStatusCodeAsync(JsonDocument response, string action)
+        protected async Task EnsureYSSuccessStatusCodeAsync(JsonDocument payload, string action)
         {
-            var root = response.RootElement;
+            var root = payload.RootElement;
             if (root.TryGetProperty("code", out var codeElement))
             {
                 var code = int.Parse(codeElement.GetString());
