@@ -132,9 +132,7 @@ namespace VelraTro.OpenYS
             if (!payload.RootElement.TryGetProperty("data", out var dataElement))
                 throw new Exception("返回的json数据中不包含data属性");
 
-            var result = Deserialize<T>(dataElement.GetRawText());
-
-            return result;
+            return Deserialize<T>(dataElement.GetRawText());
         }
         /// <summary>
         /// Camel-case naming maps fields such as "picUrl" onto PicUrl. A new options instance is
@@ -263,9 +261,7 @@ namespace VelraTro.OpenYS
             using var payload = JsonDocument.Parse(content);
             await EnsureYSSuccessStatusCodeAsync(payload, "根据时间获取存储文件信息");
 
-            var result = DeserializeDataElement<List<VideoByTimeResponse>>(payload);
-
-            return result;
+            return DeserializeDataElement<List<VideoByTimeResponse>>(payload);
         }
         #endregion
 
@@ -293,14 +289,12 @@ namespace VelraTro.OpenYS
             // Paging numbers come from a top-level "page" object beside "data". A missing field
             // throws.
             var pageElement = payload.RootElement.GetProperty("page");
-            PagingListResponse<CameraListResponse> pagingList = new PagingListResponse<CameraListResponse>(
+            return new PagingListResponse<CameraListResponse>(
                 pageElement.GetProperty("total").GetInt32(),
                 pageElement.GetProperty("page").GetInt32(),
                 pageElement.GetProperty("size").GetInt32(),
                 DeserializeDataElement<List<CameraListResponse>>(payload)
                 );
-
-            return pagingList;
         }
         #endregion
 
@@ -325,9 +319,7 @@ namespace VelraTro.OpenYS
             // Uses the awaited check, so a 10002 refresh does not block the thread.
             await EnsureYSSuccessStatusCodeAsync(payload, "获取指定设备的通道信息");
 
-            var result = DeserializeDataElement<List<CameraDeviceResponse>>(payload);
-
-            return result;
+            return DeserializeDataElement<List<CameraDeviceResponse>>(payload);
         }
         #endregion
         #endregion
