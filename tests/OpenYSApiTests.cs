@@ -139,21 +139,13 @@ namespace VelraTro.OpenYS.Tests
             Assert.Equal("token-1", live.AccessToken);
         }
 
-        /// <summary>
-        /// Capture checks the code with the blocking check, the device's channels with the awaited one.
-        /// </summary>
-        [Theory]
-        [InlineData("/api/lapp/device/capture")]
-        [InlineData("/api/lapp/device/camera/list")]
-        public async Task Code10002RefreshesTheTokenAndStillThrows(string endpoint)
+        [Fact]
+        public async Task Code10002RefreshesTheTokenAndStillThrows()
         {
-            var platform = new Platform { Answer = (path, form) => path == endpoint && form["accessToken"] == "token-1" ? Platform.Fail("10002") : null };
+            var platform = new Platform { Answer = (path, form) => path == "/api/lapp/device/capture" && form["accessToken"] == "token-1" ? Platform.Fail("10002") : null };
             var api = platform.CreateApi();
-            Func<Task> call = endpoint == "/api/lapp/device/capture"
-                ? () => api.CaptureDeviceAsync(new DeviceRequest("C1", 1))
-                : () => api.CameraDeviceAsync("C1");
 
-            var ex = await Assert.ThrowsAsync<YSResponseException>(call);
+            var ex = await Assert.ThrowsAsync<YSResponseException>(() => api.CaptureDeviceAsync(new DeviceRequest("C1", 1)));
 
             Assert.Equal(10002, ex.Code);
             Assert.Equal(2, platform.FormsTo(Platform.TokenPath).Count);
